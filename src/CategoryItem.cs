@@ -131,13 +131,13 @@ public class CategoryItem : MonoBehaviour
         if (info.unlocked)
         {
             UserData.Instance.currentCategory = info.catId;
-            FillWater.instance.ShowPopup(MyPopup.Level);
+            FillWater.instance.ShowPopup(FillWater.POPUP_LEVEL);
         }
     }
 
     public void ShareClickedHandler()
     {
-        FillWater.instance.nativeShare.ShareScreenshotWithText();
+        FillWater.instance.nativeShare.ShareScreenshotWithText(string.Empty);
     }
 
     /// <summary>

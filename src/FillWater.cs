@@ -478,7 +478,7 @@ public class FillWater : MonoBehaviour
             startTimeBall = Time.realtimeSinceStartup;
             popupIngame.PlayFaucetTouchDown();
             popupIngame.InputStartedHandler();
-            popupIngame.ShowHideUI(false);
+            popupIngame.ShowHideUI(false, false);
             ballContainer.StartShake(BALL_MAX_TIME / 2);
         } 
 	}

@@ -1,0 +1,61 @@
+// Stand-in for Firebase (Auth, Database, Analytics): anonymous sign-in succeeds; the database is
+// the JSON file that the FIREBASE_DATABASE setting names (empty without it); LogEvent prints the
+// event.
+using System;
+using System.IO;
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
+
+namespace Firebase.Auth
+{
+    public class FirebaseUser { public string UserId = "anonymous"; }
+
+    public class FirebaseAuth
+    {
+        public static FirebaseAuth DefaultInstance { get; } = new FirebaseAuth();
+        public Task<FirebaseUser> SignInAnonymouslyAsync() => Task.FromResult(new FirebaseUser());
+    }
+}
+
+namespace Firebase.Database
+{
+    public class DataSnapshot
+    {
+        readonly JToken value;
+        internal DataSnapshot(JToken value) { this.value = value; }
+        public string GetRawJsonValue() => value?.ToString(Newtonsoft.Json.Formatting.None);
+    }
+
+    public class DatabaseReference
+    {
+        readonly string path;
+        internal DatabaseReference(string path) { this.path = path; }
+
+        public Task<DataSnapshot> GetValueAsync()
+        {
+            if (FirebaseDatabase.UnansweredForTest) return new TaskCompletionSource<DataSnapshot>().Task;
+            var file = Environment.GetEnvironmentVariable("FIREBASE_DATABASE");
+            JToken node = string.IsNullOrEmpty(file) || !File.Exists(file) ? null : JToken.Parse(File.ReadAllText(file));
+            foreach (var part in path.Split('/', StringSplitOptions.RemoveEmptyEntries))
+                node = (node as JObject)?[part];
+            return Task.FromResult(new DataSnapshot(node));
+        }
+    }
+
+    public class FirebaseDatabase
+    {
+        public static FirebaseDatabase DefaultInstance { get; } = new FirebaseDatabase();
+        /// <summary>For tests only: reads never answer, as with no connection.</summary>
+        public static bool UnansweredForTest;
+        public DatabaseReference GetReference(string path) => new DatabaseReference(path);
+    }
+}
+
+namespace Firebase.Analytics
+{
+    public static class FirebaseAnalytics
+    {
+        public static void LogEvent(string name, string parameterName, long value) =>
+            Console.WriteLine("[firebase analytics] " + name + " " + parameterName + " = " + value);
+    }
+}
