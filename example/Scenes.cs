@@ -238,6 +238,7 @@ public static class Scenes
 
         result.animator = result.gameObject.AddComponent<Animator>();
         result.listStar = new[] { UI("Star 1", result.transform, typeof(Image)), UI("Star 2", result.transform, typeof(Image)), UI("Star 3", result.transform, typeof(Image)) };
+        foreach (var star in result.listStar) star.GetComponent<Image>().sprite = Spr("star");
         result.fullImageShadow = Add<Image>("Result Shadow", result.transform);
         result.fullImage = Add<Image>("Result Image", result.transform);
         result.descText = Label("Description", result.transform);

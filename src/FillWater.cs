@@ -197,6 +197,7 @@ public class FillWater : MonoBehaviour
         BALL_MAX_TIME = levelAsset.Data.ballMaxTime;
         ballContainer.SetMaxTime(levelAsset.Data.ballMaxTime);
         ShowHint(false);
+        popupIngame.ShowHideUI(true, true);
 
         // The retry count is bumped on every Init. The hint button is highlighted on every
         // fail_count_for_hint-th try, so a config value of 0 would make the modulo throw.
@@ -207,8 +208,6 @@ public class FillWater : MonoBehaviour
 
         listCamera[CAMERA_STAGE].gameObject.SetActive(true);
         StartCoroutine(ShowCameraMask());
-
-        popupIngame.ShowHideUI(true, true);
 
         // Reset Water Speed
         ResetWaterSpeed();
