@@ -12,6 +12,8 @@ public class StartTests
         var menu = game.Screen();
         Assert.Contains("Canvas/Main Menu/Tap To Start (button)", menu);
         Assert.DoesNotContain("Loading Scene", menu);
+        Assert.Equal(1f, game.Find<WidgetLoadingBar>("Loading Bar").fillAmount);
+        Assert.Equal("Main Camera", game.Find<Canvas>("Loading Canvas").worldCamera.name);
 
         game.Run("click Tap To Start", "wait 2");
         var level = game.Screen();
