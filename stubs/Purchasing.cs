@@ -100,10 +100,15 @@ namespace UnityEngine.Purchasing
         {
             internal IStoreListener listener;
             public ProductCollection products { get; } = new ProductCollection();
+            /// <summary>The store answers on the next frame, as the real one answers later: unpaid.</summary>
             public void InitiatePurchase(Product product)
             {
-                Console.WriteLine("[billing] purchase of " + product.definition.id + ": unpaid");
-                listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
+                Console.WriteLine("[billing] purchase of " + product.definition.id + " started");
+                System.Threading.Tasks.Task.Factory.StartNew(() =>
+                {
+                    Console.WriteLine("[billing] purchase of " + product.definition.id + ": unpaid");
+                    listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
+                }, System.Threading.CancellationToken.None, System.Threading.Tasks.TaskCreationOptions.None, UnityEngine.EngineHost.scheduler);
             }
             public T GetExtension<T>() where T : IStoreExtension => (T)(object)this;
             public void RestoreTransactions(Action<bool> callback) => callback(false);
