@@ -120,6 +120,7 @@ public static class Scenes
         Btn("Retry Yes", ui.anim_prompt_retry.transform, ui, "AnswerPromptForRetry", true);
         Btn("Retry No", ui.anim_prompt_retry.transform, ui, "AnswerPromptForRetry", false);
 
+        Add<FPS>("FPS", canvas.transform).label = Label("FPS Label", canvas.transform);
         var online = Environment.GetEnvironmentVariable("ONLINE_URL");
         if (!string.IsNullOrEmpty(online)) ui.check_online_url = online;
     }
@@ -161,7 +162,7 @@ public static class Scenes
 
         // The stage: the shape, the liquid, the faucet and its ball stack.
         var stage = Make("Stage", null).transform;
-        game.itemShape = Make("Item Shape", stage, typeof(SpriteRenderer), typeof(EdgeCollider2D)).GetComponent<SpriteRenderer>();
+        game.itemShape = Make("Item Shape", stage, typeof(SpriteRenderer), typeof(EdgeCollider2D), typeof(SpriteOutline)).GetComponent<SpriteRenderer>();
         game.liquidSource = Particles("Liquid Source", stage);
         game.liquidSource.gameObject.AddComponent<LiquidFlow>().fillWater = game;
         game.liquidExplode = Particles("Liquid Explode", stage, 50, 1);
@@ -219,6 +220,7 @@ public static class Scenes
         clipIngame.events.Add((0.9f, "InputReadyHandler"));
         ingame.animator.runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { clipIngame, new AnimationClip("Ingame Second", 0.5f) } };
         ingame.animator_tutorial = Anim("Tutorial", ingame.transform);
+        ingame.animator_tutorial.gameObject.AddComponent<Hint>().group = ingame.animator_tutorial.gameObject.AddComponent<CanvasGroup>();
         ingame.hintButton = Btn("Hint", ingame.transform, ingame, "HintClickedHandler");
         ingame.hintStars = Particles("Hint Stars", ingame.hintButton.transform);
         ingame.hintHint = Particles("Hint Highlight", ingame.hintButton.transform);
@@ -293,10 +295,17 @@ public static class Scenes
     static void BuildMainMenu(PopupMainMenu menu, Camera[] cameras)
     {
         var t = menu.transform;
+        var background = Add<BGCaroLoop>("Menu Background", t);
+        background.caroBG = new[] { Add<Image>("Tile 1", background.transform).rectTransform, Add<Image>("Tile 2", background.transform).rectTransform };
+        background.caroBG[1].anchoredPosition = new Vector2(100, 0);
         menu.soundSprites = new[] { Spr("sound_off"), Spr("sound_on") };
         menu.musicSprites = new[] { Spr("music_off"), Spr("music_on") };
-        Btn("Tap To Start", t, menu, "TapToStartHandler");
+        var tap = Btn("Tap To Start", t, menu, "TapToStartHandler").gameObject.AddComponent<MovingObject>();
+        tap.scaleDelta = new Vector3(0.1f, 0.1f, 0);
+        tap.scaleOscillative = true;
+        tap.scaleDuration = 3;
         menu.settings = Btn("Settings", t, menu, "SettingsClickerHandler");
+        menu.settings.gameObject.AddComponent<TouchEffect>();
         menu.leaderBoard = Btn("Leaderboard", t, menu, "LeaderBoardClickerHandler");
         menu.share = Btn("Share", t, menu, "ShareClickerHandler");
         menu.noAds = Btn("No Ads", t, menu, "RemoveAdsClickerHandler");
@@ -331,6 +340,7 @@ public static class Scenes
     static void BuildCategories(PopupCategories popup)
     {
         var t = popup.transform;
+        Add<CaroLoop>("Categories Background", t).caro = Add<RawImage>("Pattern", t);
         popup.home = Btn("Home", t, popup, "HomeClickedHandler");
         popup.totalStars = Label("Total Stars", t);
         popup.crownNum = Label("Total Crowns", t);
