@@ -383,6 +383,9 @@ public static class Scenes
         popup.backButton = Btn("Back", t, popup, "BackHandler");
         popup.level_scroll_softmask_plugin = Scroll("Level List", t, out popup.content);
         popup.scrollRect = popup.level_scroll_softmask_plugin.scroll_rect;
+        Trigger(popup.scrollRect.gameObject, EventTriggerType.PointerDown, popup, "DownHandler");
+        Trigger(popup.scrollRect.gameObject, EventTriggerType.PointerUp, popup, "UpHandler");
+        Trigger(popup.scrollRect.gameObject, EventTriggerType.PointerClick, popup, "ClickHandler");
         popup.viewport = popup.scrollRect.viewport;
 
         var prefab = EngineHost.NewPrefab("Level Item", typeof(RectTransform), typeof(Button));
