@@ -41,9 +41,9 @@ public class GameHost
         switch (words[0])
         {
             case "wait": EngineHost.Run(float.Parse(rest, System.Globalization.CultureInfo.InvariantCulture)); break;
-            case "click": Pointer(rest, n, EventTriggerType.PointerDown, EventTriggerType.PointerUp, EventTriggerType.PointerClick); break;
-            case "press": Pointer(rest, n, EventTriggerType.PointerDown); break;
-            case "release": Pointer(rest, n, EventTriggerType.PointerUp); break;
+            case "click": EngineHost.Dispatch(() => Pointer(rest, n, EventTriggerType.PointerDown, EventTriggerType.PointerUp, EventTriggerType.PointerClick)); break;
+            case "press": EngineHost.Dispatch(() => Pointer(rest, n, EventTriggerType.PointerDown)); break;
+            case "release": EngineHost.Dispatch(() => Pointer(rest, n, EventTriggerType.PointerUp)); break;
             case "focus": EngineHost.Focus(rest == "on"); break;
             case "screen": Screen(); break;
             case "quit": return false;

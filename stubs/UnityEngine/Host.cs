@@ -281,9 +281,12 @@ namespace UnityEngine
         }
 
         /// <summary>Runs one frame of 1/60 s.</summary>
-        public static void Frame()
+        public static void Frame() => Dispatch(FrameBody);
+
+        /// <summary>Runs host work (a frame, a tap) on the main loop, where the game's task continuations are queued.</summary>
+        public static void Dispatch(Action work)
         {
-            var task = new Task(FrameBody);
+            var task = new Task(work);
             task.RunSynchronously(scheduler);
             if (task.Exception != null) Debug.LogException(task.Exception);
         }
@@ -334,7 +337,7 @@ namespace UnityEngine
         }
 
         /// <summary>Tells what is live that the app gains or loses focus.</summary>
-        public static void Focus(bool focus) => Broadcast("OnApplicationFocus", false, focus);
+        public static void Focus(bool focus) => Dispatch(() => Broadcast("OnApplicationFocus", false, focus));
 
         static void Broadcast(string message, bool startedOnly, object arg)
         {
