@@ -24,7 +24,7 @@ namespace UnityEngine
         internal static long fixedStep;
         static float fixedTime;
         internal static float levelLoadTime;
-        static bool inEndOfFrame, inFixed;
+        static bool inEndOfFrame;
         static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
         internal static MainLoopScheduler scheduler = new MainLoopScheduler();
 
@@ -274,10 +274,11 @@ namespace UnityEngine
         static IEnumerable<MonoBehaviour> Live() =>
             SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<MonoBehaviour>()).Where(m => m.enabledField && m.awoken && !m.destroyed).ToList();
 
-        static void Broadcast(string message, bool startedOnly = true)
+        /// <summary>Calls a message on every live behaviour; frame messages go only to those started.</summary>
+        static void Broadcast(string message, bool startedOnly = true, object arg = null)
         {
             foreach (var mb in Live())
-                if ((!startedOnly || mb.started) && mb && mb.isActiveAndEnabled) Call(mb, message);
+                if ((!startedOnly || mb.started) && mb && mb.isActiveAndEnabled) Call(mb, message, arg);
         }
 
         /// <summary>Runs one frame of 1/60 s.</summary>
@@ -300,7 +301,6 @@ namespace UnityEngine
             SceneManagement.SceneManager.Tick();
             foreach (var mb in Live())
                 if (!mb.started && mb && mb.isActiveAndEnabled) { mb.started = true; Call(mb, "Start"); }
-            inFixed = true;
             while (fixedTime + Time.fixedDeltaTime <= Time.time + 1e-5f)
             {
                 fixedTime += Time.fixedDeltaTime;
@@ -309,7 +309,6 @@ namespace UnityEngine
                 Broadcast("FixedUpdate");
                 Resume(c => c.kind == 3 && c.readyFrame <= fixedStep);
             }
-            inFixed = false;
             Time.deltaTime = 1f / 60;
             Input.BeginFrame();
             Broadcast("Update");
@@ -338,11 +337,6 @@ namespace UnityEngine
 
         /// <summary>Tells what is live that the app gains or loses focus.</summary>
         public static void Focus(bool focus) => Dispatch(() => Broadcast("OnApplicationFocus", false, focus));
-
-        static void Broadcast(string message, bool startedOnly, object arg)
-        {
-            foreach (var mb in Live()) if (mb) Call(mb, message, arg);
-        }
 
         /// <summary>Active objects of the scene, parents before children.</summary>
         public static IEnumerable<GameObject> ActiveObjects() => SceneObjects().Where(g => g.activeInHierarchy);
