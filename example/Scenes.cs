@@ -170,8 +170,8 @@ public static class Scenes
         game.liquidSolid = Surface("Liquid Surface", stage, 9);
         game.itemMask = Make("Item Mask", stage).AddComponent<ItemMask>();
         game.itemMask.full = Make("Full", game.itemMask.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
-        game.itemMask.extra = Make("Extra", game.itemMask.transform);
-        Make("Extra Sprite", game.itemMask.extra.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>().sprite = Spr("mask_extra");
+        game.itemMask.extra = Make("Extra", game.itemMask.transform, typeof(SpriteRenderer));
+        game.itemMask.extra.GetComponent<SpriteRenderer>().sprite = Spr("mask_extra");
         var faucet = Make("Faucet Swing", stage).AddComponent<SwingObject>();
         var swing = Make("Ball Swing", faucet.transform).AddComponent<SwingObject>();
         game.ballContainer = Make("Ball Container", swing.transform).AddComponent<BallContainer>();

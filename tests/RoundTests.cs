@@ -62,12 +62,18 @@ public class RoundTests
     }
 
     [Fact]
-    public void AFillPastTheTopPercentAndThresholdOverflowsAndFails()
+    public void AFillPastTheTopPercentAndThresholdOverflowsAndFailsAndARetryPlaysAgain()
     {
         using var game = Hold(FirstLevel(), 3.5f).Run("wait 4.2");
         Assert.Contains("Stage/Item Shape [lv_0001_full3]", game.Screen());
         game.Run("wait 3");
         Assert.Contains("Canvas/Failed/Lose Label", game.Screen());
+
+        // The overflow turned the mask's extra off; the retry's Init still finds its sprite.
+        game.Run("wait 1", "click Retry", "wait 2");
+        Assert.Contains("Canvas/Ingame/Level Info \"Level 1\"", game.Screen());
+        Hold(game, 1.8f).Run("wait 9");
+        Assert.Contains("Canvas/Result <Popup Victory Result 2>", game.Screen());
     }
 
     [Fact]

@@ -155,10 +155,11 @@ namespace UnityEngine
         }
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
         public Component GetComponent(Type type) => components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c));
-        public T GetComponentInChildren<T>() => (T)(object)Find(transform, typeof(T));
-        static Component Find(Transform t, Type type)
+        /// <summary>This object's own component even when it is inactive, else the first in its active children.</summary>
+        public T GetComponentInChildren<T>() => (T)(object)Find(transform, typeof(T), true);
+        static Component Find(Transform t, Type type, bool self = false)
         {
-            if (!t.gameObject.activeInHierarchy) return null;
+            if (!self && !t.gameObject.activeInHierarchy) return null;
             var c = t.gameObject.GetComponent(type);
             if (c != null) return c;
             foreach (var ch in t.children) { c = Find(ch, type); if (c != null) return c; }
