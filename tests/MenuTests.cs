@@ -83,6 +83,12 @@ public class MenuTests
         Assert.Contains(Tiles + "/Full Item [lock]", picker);
         Assert.NotEqual(0f, game.Find<Image>("Full Item").material.GetFloat("_yMax"));
 
+        Assert.Single(System.Text.RegularExpressions.Regex.Matches(picker, "Item Highlight Loop"));
+
+        // Shown again, the items are reused one place along: only the first unplayed one is highlighted.
+        game.Run("click Back", "wait 1", "click Category Item(Clone) 1", "wait 1");
+        Assert.Single(System.Text.RegularExpressions.Regex.Matches(game.Screen(), "Item Highlight Loop"));
+
         game.Run("click Level Item(Clone) 3", "wait 1");
         Assert.Contains("Canvas/Levels/Title \"Kitchen\"", game.Screen());
 

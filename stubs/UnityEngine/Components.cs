@@ -84,6 +84,9 @@ namespace UnityEngine
             fired.Clear();
         }
 
+        /// <summary>Turned off: it keeps no state, and starts from its default (none) when on again.</summary>
+        internal void Forget() { state = null; clip = null; }
+
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) =>
             new AnimatorStateInfo { state = state, normalizedTime = clip == null || clip.length <= 0 ? 1 : elapsed / clip.length };
 

@@ -88,6 +88,7 @@ namespace UnityEngine
             {
                 bool now = g.activeInHierarchy && g.InScene;
                 if (now == was) continue;
+                if (!now) foreach (var a in g.components.OfType<Animator>()) a.Forget();
                 foreach (var c in g.components.ToList())
                 {
                     if (!(c is MonoBehaviour mb) || c.destroyed) continue;
