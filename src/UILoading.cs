@@ -124,7 +124,8 @@ public class UILoading : MonoBehaviour
 
         // Outdated entries are trimmed before the availability check so they never trigger a
         // prompt.
-        new_asset_bundle_settings = rm.TrimOutdatedSettings(new_asset_bundle_settings);
+        if (new_asset_bundle_settings != null)
+            new_asset_bundle_settings = rm.TrimOutdatedSettings(new_asset_bundle_settings);
         if (!rm.CheckNewAssetBundlesAvailable(new_asset_bundle_settings))
         {
             yield break;

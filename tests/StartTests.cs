@@ -14,6 +14,7 @@ public class StartTests
         Assert.DoesNotContain("Loading Scene", menu);
         Assert.Equal(1f, game.Find<WidgetLoadingBar>("Loading Bar").fillAmount);
         Assert.Equal("Main Camera", game.Find<Canvas>("Loading Canvas").worldCamera.name);
+        Assert.DoesNotContain("Exception", game.Log.ToString());
 
         game.Run("click Tap To Start", "wait 2");
         var level = game.Screen();

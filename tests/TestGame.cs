@@ -15,6 +15,8 @@ public class TestGame : IDisposable
 {
     public readonly string Data;
     public readonly StringWriter Output = new StringWriter();
+    /// <summary>What the game logged (Debug.Log goes to standard error).</summary>
+    public readonly StringWriter Log = new StringWriter();
     readonly TextWriter oldOut = Console.Out, oldErr = Console.Error;
     GameHost host;
 
@@ -22,7 +24,7 @@ public class TestGame : IDisposable
     {
         Data = data ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
         Console.SetOut(Output);
-        Console.SetError(TextWriter.Null);
+        Console.SetError(Log);
     }
 
     /// <summary>Starts the game as a new launch of the app would, with every static forgotten.</summary>
