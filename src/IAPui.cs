@@ -46,5 +46,6 @@ public class IAPui : MonoBehaviour {
 
     public void PlayPurchaseFailure()
     {
+        anim_purchase_failure.Play("Show");
     }
 }

@@ -36,7 +36,10 @@ public class ServiceTests
         Assert.Contains("Canvas/Purchasing Panel <Show>", game.Screen());
         game.Run("wait 0.1");
         Assert.Contains("[billing] purchase of remove_ads: unpaid", game.Output.ToString());
-        Assert.DoesNotContain("Purchasing Panel", game.Screen());
+        var refused = game.Screen();
+        Assert.DoesNotContain("Purchasing Panel", refused);
+        Assert.Contains("Canvas/Purchase Failure <Show>", refused);
+        Assert.Contains("Canvas/Main Menu/No Ads (button)", refused);
         Assert.False(FillWater.instance.admobManager.CheckNoAds());
 
         game.Run("click Settings", "wait 0.5", "click Restore");
