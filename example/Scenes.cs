@@ -158,7 +158,6 @@ public static class Scenes
         game.admobManager = admob;
         game.gameCenter = gameCenter;
         game.nativeShare = share;
-        game.liquidMatLite = new Material(Shader.Find("Liquid Lite"));
 
         // The stage: the shape, the liquid, the faucet and its ball stack.
         var stage = Make("Stage", null).transform;
@@ -189,7 +188,7 @@ public static class Scenes
 
         // The canvas: the liquid renders and the eight popups.
         var canvas = UI("Canvas", null, typeof(Canvas)).transform;
-        game.ingame_liquid_renderer = game.liquidImage = Add<RawImage>("Liquid Image", canvas);
+        game.liquidImage = Add<RawImage>("Liquid Image", canvas);
         game.hintImage = Add<RawImage>("Hint Image", canvas);
         game.liquidFullImage = Add<RawImage>("Liquid Full Image", canvas);
         game.highlight = Add<RawImage>("Highlight", canvas);
@@ -272,7 +271,6 @@ public static class Scenes
         var iap = iapObject.AddComponent<IAPFacade>();
         iap.iap_ui = iapUi;
         iap.admob_manager = admob;
-        iap.popup_mainmenu = menu;
 
         var sharer = Make("ScreenshotSharer", null).AddComponent<ScreenshotSharer>();
         sharer.screenshot_filename = "share_banner";
@@ -395,7 +393,6 @@ public static class Scenes
         item.background = Add<Image>("Background", prefab.transform);
         item.background.gameObject.AddComponent<Animator>();
         item.background.rectTransform.sizeDelta = new Vector2(200, 200);
-        item.listSpriteBG = new[] { Spr("level_passed"), Spr("level_highlight"), Spr("level_next") };
         item.shadow = item.background.gameObject.AddComponent<Shadow>();
         item.fullItem = Add<Image>("Full Item", prefab.transform);
         item.fullItem.gameObject.AddComponent<Outline>();

@@ -8,7 +8,7 @@ using Newtonsoft.Json.Linq;
 
 namespace Firebase.Auth
 {
-    public class FirebaseUser { public string UserId = "anonymous"; }
+    public class FirebaseUser { }
 
     public class FirebaseAuth
     {

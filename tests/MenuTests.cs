@@ -33,7 +33,7 @@ public class MenuTests
             Assert.Equal(0f, panel.anchoredPosition.y);
             game.Run("click Sound", "click Music");
             Assert.Contains("Sound [sound_off]", game.Screen());
-            Assert.False(FillWater.instance.soundManager.GetComponents<AudioSource>()[0].isPlaying);
+            Assert.False(FillWater.instance.soundManager.gameObject.GetComponents<AudioSource>()[0].isPlaying);
 
             // A tap to start while the panel is out only closes it.
             game.Run("click Tap To Start", "wait 0.5");
@@ -81,7 +81,7 @@ public class MenuTests
         Assert.Contains(Tiles + "/Background <Item Highlight Loop>", picker);
         Assert.Contains(Tiles + "/Full Item [lv_0002_outline]", picker);
         Assert.Contains(Tiles + "/Full Item [lock]", picker);
-        Assert.NotEqual(0f, game.Find<Image>("Full Item").material.GetFloat("_yMax"));
+        Assert.NotEqual(0f, (float)game.Find<Image>("Full Item").material.values["_yMax"]);
 
         Assert.Single(System.Text.RegularExpressions.Regex.Matches(picker, "Item Highlight Loop"));
 

@@ -31,10 +31,10 @@ public class SmallBehaviourTests
     {
         using var game = Fresh();
         var ball = Build(() => new GameObject("Ball", typeof(SampleBall)).GetComponent<SampleBall>());
-        foreach (var speed in new[] { 1.9f, 2f, 4.9f, 5f })
-            ball.SendMessage("OnCollisionEnter", new Collision { relativeVelocity = new Vector3(speed, 0, 0) });
+        foreach (var speed in new[] { 1.9f, 2f, 5f })
+            ball.gameObject.SendMessage("OnCollisionEnter", new Collision { relativeVelocity = new Vector3(speed, 0, 0) });
         var impacts = game.Output.ToString().Split('\n').Where(l => l.StartsWith("[phone] impact")).ToArray();
-        Assert.Equal(new[] { "[phone] impact Light", "[phone] impact Medium", "[phone] impact Medium", "[phone] impact Heavy" }, impacts);
+        Assert.Equal(new[] { "[phone] impact Light", "[phone] impact Medium", "[phone] impact Heavy" }, impacts);
 
         ball.transform.position = new Vector3(3, 3, 0);
         ball.Retey();

@@ -11,10 +11,9 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         public string text { get; internal set; }
-        public byte[] bytes { get; internal set; }
     }
 
-    public class AudioClip : Object { public float length; }
+    public class AudioClip : Object { }
 
     public class Texture : Object
     {
@@ -69,9 +68,7 @@ namespace UnityEngine
         public readonly Dictionary<string, object> values = new Dictionary<string, object>();
         public Material(Shader shader) { this.shader = shader; name = shader?.name ?? ""; }
         public void SetFloat(string n, float v) => values[n] = v;
-        public float GetFloat(string n) => values.TryGetValue(n, out var v) ? (float)v : 0;
         public void SetTexture(string n, Texture t) => values[n] = t;
-        public Texture GetTexture(string n) => values.TryGetValue(n, out var v) ? v as Texture : null;
     }
 
     public class MaterialPropertyBlock
@@ -79,8 +76,6 @@ namespace UnityEngine
         internal Dictionary<string, object> values = new Dictionary<string, object>();
         public void SetFloat(string n, float v) => values[n] = v;
         public void SetColor(string n, Color c) => values[n] = c;
-        public float GetFloat(string n) => values.TryGetValue(n, out var v) ? (float)v : 0;
-        public Color GetColor(string n) => values.TryGetValue(n, out var v) ? (Color)v : default;
     }
 
     internal static class Png
@@ -159,7 +154,7 @@ namespace UnityEngine
 
         internal static Object FromBytes(byte[] bytes, string name, string ext, Type t)
         {
-            if (ext == ".txt") return new TextAsset { name = name, text = System.Text.Encoding.UTF8.GetString(bytes), bytes = bytes };
+            if (ext == ".txt") return new TextAsset { name = name, text = System.Text.Encoding.UTF8.GetString(bytes) };
             if (ext == ".png")
             {
                 var s = Sprite.FromPng(name, bytes);
@@ -184,9 +179,6 @@ namespace UnityEngine
         }
         public static string GetString(string key, string def = "") => Prefs.TryGetValue(key, out var v) ? v : def;
         public static void SetString(string key, string value) { Prefs[key] = value; Save(); }
-        public static int GetInt(string key, int def = 0) => Prefs.TryGetValue(key, out var v) ? int.Parse(v) : def;
-        public static void SetInt(string key, int value) => SetString(key, value.ToString());
-        public static bool HasKey(string key) => Prefs.ContainsKey(key);
         public static void Save() => System.IO.File.WriteAllText(File, JsonConvert.SerializeObject(Prefs));
     }
 }

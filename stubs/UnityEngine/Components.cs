@@ -24,14 +24,12 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        public Material material;
         public bool enabled = true;
     }
 
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite;
-        public Color color = Color.white;
         [SerializeField] internal MaterialPropertyBlock block = new MaterialPropertyBlock();
         public Vector2 size => sprite == null ? Vector2.zero : (Vector2)sprite.bounds.size;
         public Bounds bounds => new Bounds(transform.position, sprite == null ? Vector3.zero : Vector3.Scale(sprite.bounds.size, transform.lossyScale));
@@ -59,8 +57,6 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         public float normalizedTime;
-        internal string state;
-        public bool IsName(string name) => state == name;
     }
 
     public class Animator : Behaviour
@@ -71,16 +67,14 @@ namespace UnityEngine
         [NonSerialized] AnimationClip clip;
         [NonSerialized] HashSet<object> fired = new HashSet<object>();
 
-        /// <summary>The state last played, and when it was started.</summary>
+        /// <summary>The state last played.</summary>
         public string CurrentState => state;
-        public float StateStartTime { get; private set; }
 
         public void Play(string stateName, int layer = -1, float normalizedTime = 0)
         {
             state = stateName;
             clip = runtimeAnimatorController?.animationClips.FirstOrDefault(c => c.name == stateName);
             elapsed = clip == null || float.IsInfinity(normalizedTime) ? 0 : Math.Max(0, normalizedTime) * clip.length;
-            StateStartTime = Time.time;
             fired.Clear();
         }
 
@@ -88,7 +82,7 @@ namespace UnityEngine
         internal void Forget() { state = null; clip = null; }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) =>
-            new AnimatorStateInfo { state = state, normalizedTime = clip == null || clip.length <= 0 ? 1 : elapsed / clip.length };
+            new AnimatorStateInfo { normalizedTime = clip == null || clip.length <= 0 ? 1 : elapsed / clip.length };
 
         internal override void EngineUpdate()
         {
@@ -156,7 +150,6 @@ namespace UnityEngine
         public bool isPlaying => playing;
         public void Play() { playing = true; }
         public void Pause() { playing = false; }
-        public void Stop() { playing = false; }
         public void PlayOneShot(AudioClip c, float volumeScale = 1) { }
     }
 
@@ -172,7 +165,7 @@ namespace UnityEngine
         public void AddForce(Vector2 force) { velocity = velocity + force / mass; }
     }
 
-    public class Rigidbody : Component { public Vector3 velocity; }
+    public class Rigidbody : Component { }
 
     public class Collision
     {
@@ -185,7 +178,6 @@ namespace UnityEngine
     {
         public Vector2 position;
         public TouchPhase phase;
-        public int fingerId;
     }
 
     public static class Input
@@ -198,7 +190,6 @@ namespace UnityEngine
         public static Touch[] touches => touch == null ? new Touch[0] : new[] { touch.Value };
         public static Vector3 mousePosition => touch?.position ?? Vector2.zero;
         public static bool GetMouseButtonDown(int button) => button == 0 && downThisFrame;
-        public static bool GetMouseButton(int button) => button == 0 && touch != null && touch.Value.phase != TouchPhase.Ended;
 
         /// <summary>The host puts a finger down at a screen point; it shows from the next frame.</summary>
         public static void Press(Vector2 screenPoint) { pendingDown = screenPoint; }

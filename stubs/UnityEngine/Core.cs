@@ -55,7 +55,6 @@ namespace UnityEngine
             }
             return null;
         }
-        public static T Instantiate<T>(T original) where T : Object => Instantiate(original, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
             GameObject src = original as GameObject ?? (original as Component).gameObject;
@@ -83,7 +82,6 @@ namespace UnityEngine
         public int layer;
         public string tag = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name, params Type[] comps)
         {
             this.name = name;
@@ -178,14 +176,9 @@ namespace UnityEngine
         [NonSerialized] internal GameObject go;
         public GameObject gameObject => go;
         public Transform transform => go.transform;
-        public string tag => go.tag;
         internal override string GetName() => go.name;
         internal override void SetName(string v) { go.name = v; }
         public T GetComponent<T>() => go.GetComponent<T>();
-        public Component GetComponent(Type t) => go.GetComponent(t);
-        public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
-        public T[] GetComponents<T>() => go.GetComponents<T>();
-        public void SendMessage(string method, object arg = null) => go.SendMessage(method, arg);
         internal virtual void EngineUpdate() { }
     }
 
@@ -251,7 +244,6 @@ namespace UnityEngine
         public Vector2 sizeDelta { get { return sizeDeltaField; } set { sizeDeltaField = value; } }
         public Vector2 anchoredPosition { get { return localPositionField; } set { localPositionField = new Vector3(value.x, value.y, localPositionField.z); } }
         public Vector3 anchoredPosition3D { get { return localPositionField; } set { localPositionField = value; } }
-        public Rect rect => new Rect(-sizeDeltaField.x / 2, -sizeDeltaField.y / 2, sizeDeltaField.x, sizeDeltaField.y);
         /// <summary>Corners in world space, the pivot at the centre: bottom-left, top-left, top-right, bottom-right.</summary>
         public void GetWorldCorners(Vector3[] corners)
         {
@@ -270,18 +262,11 @@ namespace UnityEngine
         [NonSerialized] internal bool awoken, started;
 
         public Coroutine StartCoroutine(IEnumerator routine) => EngineHost.StartCoroutine(this, routine, null);
-        public Coroutine StartCoroutine(string methodName)
-        {
-            var e = EngineHost.Call(this, methodName) as IEnumerator;
-            return e == null ? null : EngineHost.StartCoroutine(this, e, methodName);
-        }
         public void StopCoroutine(Coroutine c) => EngineHost.StopCoroutines(this, x => x == c);
-        public void StopCoroutine(IEnumerator e) => EngineHost.StopCoroutines(this, x => x.root == e);
         public void StopCoroutine(string methodName) => EngineHost.StopCoroutines(this, x => x.methodName == methodName);
         public void StopAllCoroutines() => EngineHost.StopCoroutines(this, x => true);
         public void Invoke(string methodName, float time) => EngineHost.invokes.Add(new EngineHost.Pending { owner = this, method = methodName, at = Time.time + time });
         public void CancelInvoke() => EngineHost.invokes.RemoveAll(i => i.owner == (object)this);
-        public void CancelInvoke(string methodName) => EngineHost.invokes.RemoveAll(i => i.owner == (object)this && i.method == methodName);
         public static void print(object message) => Debug.Log(message);
     }
 
@@ -296,7 +281,6 @@ namespace UnityEngine
     {
         internal MonoBehaviour owner;
         internal Stack<IEnumerator> stack = new Stack<IEnumerator>();
-        internal IEnumerator root;
         internal string methodName;
         internal bool done;
         internal int kind; // 0 next frame, 1 seconds, 2 end of frame, 3 fixed step, 4 custom wait
@@ -309,7 +293,6 @@ namespace UnityEngine
     {
         public float progress { get; internal set; }
         public virtual bool isDone { get; internal set; }
-        public bool allowSceneActivation = true;
         public bool keepWaiting => !isDone;
     }
 
@@ -317,19 +300,15 @@ namespace UnityEngine
     {
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; } = 1f / 60;
-        public static float unscaledDeltaTime => 1f / 60;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float realtimeSinceStartup => time;
         public static float timeSinceLevelLoad => time - EngineHost.levelLoadTime;
-        public static int frameCount => (int)EngineHost.frame;
-        public static float timeScale = 1;
     }
 
     public static class Debug
     {
         public static void Log(object message) => Console.Error.WriteLine(message);
         public static void LogFormat(string format, params object[] args) => Console.Error.WriteLine(format, args);
-        public static void LogWarning(object message) => Console.Error.WriteLine("Warning: " + message);
         public static void LogError(object message) => Console.Error.WriteLine("Error: " + message);
         public static void LogException(Exception e) => Console.Error.WriteLine("Exception: " + e);
     }

@@ -171,7 +171,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            var c = new Coroutine { owner = owner, root = routine, methodName = name };
+            var c = new Coroutine { owner = owner, methodName = name };
             c.stack.Push(routine);
             coroutines.Add(c);
             Step(c);

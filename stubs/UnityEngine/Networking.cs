@@ -42,8 +42,6 @@ namespace UnityEngine
         public string error;
         public byte[] bytes;
         public WWW(string url) { this.url = url; bytes = Fetch.Get(url, false, out error); }
-        public bool isDone => true;
-        public string text => bytes == null ? "" : System.Text.Encoding.UTF8.GetString(bytes);
         public bool keepWaiting => false;
     }
 
@@ -118,7 +116,6 @@ namespace UnityEngine.Networking
         float Progress => sentFrame < 0 ? 0 : error != null ? 1 : Math.Min(1f, (EngineHost.frame - sentFrame) / (float)TransferFrames);
         public bool isDone => aborted || sentFrame >= 0 && Progress >= 1;
         public bool isNetworkError => aborted || isDone && error != null;
-        public string errorText => error;
         public float downloadProgress => error != null ? 0 : Progress;
         public ulong downloadedBytes => body == null ? 0 : (ulong)(body.Length * Progress);
         public void Abort() { aborted = true; }

@@ -52,7 +52,6 @@ namespace UnityEngine.Events
     {
         [NonSerialized] List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> a) => calls.Add(a);
-        public void RemoveListener(UnityAction<T0> a) => calls.Remove(a);
         public void Invoke(T0 arg)
         {
             InvokePersistent(arg);
@@ -116,8 +115,8 @@ namespace UnityEngine.UI
     public class Text : MaskableGraphic
     {
         public string text = "";
-        public int fontSize = 40;
-        public float preferredWidth => (text ?? "").Length * fontSize * 0.5f;
+        /// <summary>A font of 40 pixels, each character half as wide.</summary>
+        public float preferredWidth => (text ?? "").Length * 20f;
     }
 
     public class Selectable : Behaviour
@@ -157,14 +156,13 @@ namespace UnityEngine.UI
     public class GridLayoutGroup : Behaviour
     {
         public Vector2 cellSize = new Vector2(200, 200);
-        public Vector2 spacing;
         public int constraintCount = 3;
 
         internal override void EngineUpdate()
         {
             var items = transform.children.Where(c => c.gameObject.activeSelf).ToList();
             var rt = (RectTransform)transform;
-            float w = cellSize.x + spacing.x, h = cellSize.y + spacing.y;
+            float w = cellSize.x, h = cellSize.y;
             for (int i = 0; i < items.Count; i++)
                 items[i].localPosition = new Vector3((i % constraintCount - (constraintCount - 1) / 2f) * w, rt.sizeDelta.y / 2 - h * (i / constraintCount) - cellSize.y / 2, 0);
             rt.sizeDelta = new Vector2(rt.sizeDelta.x, Math.Max(rt.sizeDelta.y, h * ((items.Count + constraintCount - 1) / constraintCount)));
