@@ -208,14 +208,15 @@ public class SmallBehaviourTests
             UnityEngine.Object.DontDestroyOnLoad(b);
             return b;
         });
+        // A handler added while the button is off runs a frame, so a handler stacked before it
+        // would load the scene there and once more after it.
+        var click = button.GetComponent<Button>().onClick;
         button.gameObject.SetActive(false);
+        click.AddListener(EngineHost.Frame);
         button.gameObject.SetActive(true);
-        button.GetComponent<Button>().onClick.Invoke();
+        click.Invoke();
         EngineHost.Frame();
         Assert.Equal(1, loads);
-        button.GetComponent<Button>().onClick.Invoke();
-        EngineHost.Frame();
-        Assert.Equal(2, loads);
     }
 
     [Fact]

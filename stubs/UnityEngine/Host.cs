@@ -42,7 +42,7 @@ namespace UnityEngine
             PlayerPrefs.loaded = null;
             Random.rng = new System.Random(1);
             Input.touch = null;
-            SceneManagement.SceneManager.pending.Clear();
+            SceneManagement.SceneManager.pending = null;
         }
 
         /// <summary>Builds objects whose fields are all set before any Awake, as a scene or prefab file gives them.</summary>
