@@ -33,20 +33,25 @@ namespace Firebase.Database
 
         public Task<DataSnapshot> GetValueAsync()
         {
-            if (FirebaseDatabase.UnansweredForTest) return new TaskCompletionSource<DataSnapshot>().Task;
+            var held = FirebaseDatabase.HeldForTest;
+            return held == null ? Task.FromResult(Read()) : held.ContinueWith(_ => Read(), TaskScheduler.Default);
+        }
+
+        DataSnapshot Read()
+        {
             var file = Environment.GetEnvironmentVariable("FIREBASE_DATABASE");
             JToken node = string.IsNullOrEmpty(file) || !File.Exists(file) ? null : JToken.Parse(File.ReadAllText(file));
             foreach (var part in path.Split('/', StringSplitOptions.RemoveEmptyEntries))
                 node = (node as JObject)?[part];
-            return Task.FromResult(new DataSnapshot(node));
+            return new DataSnapshot(node);
         }
     }
 
     public class FirebaseDatabase
     {
         public static FirebaseDatabase DefaultInstance { get; } = new FirebaseDatabase();
-        /// <summary>For tests only: reads never answer, as with no connection.</summary>
-        public static bool UnansweredForTest;
+        /// <summary>For tests only: reads answer once this task ends, as over a slow connection.</summary>
+        public static Task HeldForTest;
         public DatabaseReference GetReference(string path) => new DatabaseReference(path);
     }
 }

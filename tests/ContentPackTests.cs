@@ -29,15 +29,16 @@ public class ContentPackTests
         return zipPath;
     }
 
-    static void Database(TestGame game, string packPath, string expire = "2.0")
+    /// <summary>Offers pack1 and, unless left out, an expired pack "old" that can't be downloaded.</summary>
+    static void Database(TestGame game, string packPath, bool withExpired = true)
     {
         Directory.CreateDirectory(game.Data);
         var online = Path.Combine(game.Data, "online.txt");
         File.WriteAllText(online, "ok");
         var db = Path.Combine(game.Data, "db.json");
         File.WriteAllText(db, "{\"dlc\": {\"pack1\": {\"name\": \"pack1\", \"android\": \"" + new Uri(packPath) + "\", "
-            + string.Format(Settings, "a1", expire) + "}, \"old\": {\"name\": \"old\", \"android\": \"file:///nowhere.zip\", "
-            + string.Format(Settings, "b1", "1.0") + "}}}");
+            + string.Format(Settings, "a1", "2.0") + (withExpired ? "}, \"old\": {\"name\": \"old\", \"android\": \"file:///nowhere.zip\", "
+            + string.Format(Settings, "b1", "1.0") : "") + "}}}");
         Environment.SetEnvironmentVariable("ONLINE_URL", new Uri(online).ToString());
         Environment.SetEnvironmentVariable("FIREBASE_DATABASE", db);
     }
@@ -100,16 +101,29 @@ public class ContentPackTests
     }
 
     [Fact]
-    public void WithNoAnswerTheFetchTimesOutAndNothingIsOffered()
+    public void AnAnswerAfterTheFetchsTimeoutOffersNothing()
     {
         using var game = new TestGame();
         Database(game, MakePack(Directory.CreateDirectory(game.Data).FullName));
-        Firebase.Database.FirebaseDatabase.UnansweredForTest = true;
+        var answer = new System.Threading.Tasks.TaskCompletionSource<bool>();
+        Firebase.Database.FirebaseDatabase.HeldForTest = answer.Task;
         game.Boot().Run("wait 12");
+        answer.SetResult(true);
+        game.Run("wait 2");
         var screen = game.Screen();
-        Assert.DoesNotContain("Loading Canvas/Update Prompt <Show>", screen);
-        Assert.DoesNotContain("Ingame Update Prompt <Show>", screen);
         Assert.Contains("Fetching data from database", screen);
+        Assert.DoesNotContain("Loading Canvas/Update Prompt <Show>", screen);
+    }
+
+    [Fact]
+    public void TheInGameLoaderDownloadsAPackAndReloadsTheCategories()
+    {
+        using var game = new TestGame();
+        Database(game, MakePack(Directory.CreateDirectory(game.Data).FullName), false);
+        game.Boot().Run("wait 6", "click Ingame Update Yes", "wait 0.1");
+        Assert.Contains("Canvas/Ingame Loading/Ingame Downloading <Show>", game.Screen());
+        game.Run("wait 2", "click Tap To Start", "wait 1", "click Back", "wait 1", "click Back", "wait 1");
+        Assert.Contains("Unlocked/Name \"Beach\"", game.Screen());
     }
 
     [Fact]

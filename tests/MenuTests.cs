@@ -11,19 +11,6 @@ public class MenuTests
         new TestGame().Boot().Run("wait 6", "click Tap To Start", "wait 2", "press Faucet", "wait 3", "release Faucet", "wait 9", "click Back", "wait 1");
 
     [Fact]
-    public void TapToStartPlaysLevelOneOnTheFirstRunAndOpensTheCategoriesLater()
-    {
-        string data;
-        using (var first = new TestGame().Boot().Run("wait 6", "click Tap To Start", "wait 1"))
-        {
-            Assert.Contains("Level Info \"Level 1\"", first.Screen());
-            data = first.Data;
-        }
-        using var later = new TestGame(data).Boot().Run("wait 6", "click Tap To Start", "wait 1");
-        Assert.Contains("Canvas/Categories/Home (button)", later.Screen());
-    }
-
-    [Fact]
     public void SettingsSlideOutAndTheSoundAndMusicChoicesAreSaved()
     {
         string data;

@@ -90,7 +90,7 @@ public class RoundTests
         // A retry starts clean: no explosion, no balls, the liquid at the bottom.
         game.Run("wait 1.5", "click Retry", "wait 1");
         var retry = game.Screen();
-        Assert.DoesNotContain("Liquid Explode", retry);
+        Assert.False(FillWater.instance.liquidExplode.gameObject.activeSelf);
         Assert.DoesNotContain("Ball(Clone)", retry);
         Assert.Equal(-2f, game.Find<Water>("Liquid Surface").transform.localPosition.y, 3);
     }
@@ -129,6 +129,10 @@ public class RoundTests
         Assert.True(FillWater.instance.hintImage.gameObject.activeSelf);
         Assert.False(FillWater.instance.listCamera[FillWater.CAMERA_HINT].gameObject.activeSelf);
         Assert.DoesNotContain(FillWater.instance.ballContainer.transform.Cast<Transform>(), b => b.gameObject.activeSelf);
+
+        // Coming back from the video is no new session: regaining focus shows no interstitial.
+        game.Run("focus off", "focus on");
+        Assert.DoesNotContain("[ads] interstitial shown", game.Output.ToString());
 
         // The third try of a level highlights the hint button.
         FillWater.instance.Init();

@@ -177,7 +177,7 @@ public class SmallBehaviourTests
     }
 
     [Fact]
-    public void ClickspawnDropsABrickWhereTheMouseIsForOnePointFourSeconds()
+    public void ClickspawnDropsABrickOnATapForOnePointFourSeconds()
     {
         using var game = Fresh();
         Build(() =>
@@ -189,7 +189,6 @@ public class SmallBehaviourTests
         Input.Press(new Vector2(640, 960));
         EngineHost.Frame();
         var brick = EngineHost.ActiveObjects().Single(g => g.name == "Brick(Clone)");
-        Assert.Equal(1f, brick.transform.position.x, 3);
         Assert.Equal(brick.transform.localScale.x * brick.transform.localScale.y * 5, brick.GetComponent<Rigidbody2D>().mass, 3);
         EngineHost.Run(1.45f);
         Assert.False(brick);

@@ -64,7 +64,7 @@ public class TestGame : IDisposable
         Console.SetOut(oldOut);
         Console.SetError(oldErr);
         UnityPurchasing.ClearReceiptsForTest();
-        Firebase.Database.FirebaseDatabase.UnansweredForTest = false;
+        Firebase.Database.FirebaseDatabase.HeldForTest = null;
         Environment.SetEnvironmentVariable("FIREBASE_DATABASE", null);
         Environment.SetEnvironmentVariable("ONLINE_URL", null);
     }
