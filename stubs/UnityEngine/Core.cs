@@ -261,9 +261,10 @@ namespace UnityEngine
     {
         [NonSerialized] internal bool awoken, started;
 
-        public Coroutine StartCoroutine(IEnumerator routine) => EngineHost.StartCoroutine(this, routine, null);
+        public Coroutine StartCoroutine(IEnumerator routine) => EngineHost.StartCoroutine(this, routine);
         public void StopCoroutine(Coroutine c) => EngineHost.StopCoroutines(this, x => x == c);
-        public void StopCoroutine(string methodName) => EngineHost.StopCoroutines(this, x => x.methodName == methodName);
+        /// <summary>As in the engine, stops only what was started by name: the scripts start nothing by name.</summary>
+        public void StopCoroutine(string methodName) { }
         public void StopAllCoroutines() => EngineHost.StopCoroutines(this, x => true);
         public void Invoke(string methodName, float time) => EngineHost.invokes.Add(new EngineHost.Pending { owner = this, method = methodName, at = Time.time + time });
         public void CancelInvoke() => EngineHost.invokes.RemoveAll(i => i.owner == (object)this);
@@ -281,7 +282,6 @@ namespace UnityEngine
     {
         internal MonoBehaviour owner;
         internal Stack<IEnumerator> stack = new Stack<IEnumerator>();
-        internal string methodName;
         internal bool done;
         internal int kind; // 0 next frame, 1 seconds, 2 end of frame, 3 fixed step, 4 custom wait
         internal long readyFrame;

@@ -158,20 +158,20 @@ namespace UnityEngine
                 var ps = mi.GetParameters();
                 object[] args = ps.Length == 0 ? null : new[] { arg ?? (ps[0].HasDefaultValue ? ps[0].DefaultValue : null) };
                 var result = mi.Invoke(target, args);
-                if (method == "Start" && result is IEnumerator e && target is MonoBehaviour mb) return StartCoroutine(mb, e, null);
+                if (method == "Start" && result is IEnumerator e && target is MonoBehaviour mb) return StartCoroutine(mb, e);
                 return result;
             }
             catch (TargetInvocationException ex) { Debug.LogException(ex.InnerException); return null; }
         }
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string name)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             if (!owner.go.activeInHierarchy)
             {
                 Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            var c = new Coroutine { owner = owner, methodName = name };
+            var c = new Coroutine { owner = owner };
             c.stack.Push(routine);
             coroutines.Add(c);
             Step(c);
