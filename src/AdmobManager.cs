@@ -111,7 +111,7 @@ public class AdmobManager : MonoBehaviour
         interstitial.LoadAd(CreateAdRequest());
     }
 
-    float lastRequestVideo = 0;
+    float lastRequestVideo = float.NegativeInfinity;
     public void RequestRewardBasedVideo()
     {
         // The rewarded ad is a shared singleton, so handlers are attached only once to avoid
@@ -129,8 +129,8 @@ public class AdmobManager : MonoBehaviour
         }
 
         // Throttles reloads to one per 30 s of real time, since failure, close and leave handlers
-        // all call back here. timeNow is only updated in Update, so it is 0 during Start and this
-        // first request is skipped.
+        // all call back here. timeNow is only updated in Update, so it is 0 during Start; the
+        // first request goes through since none was made before.
         if (timeNow - lastRequestVideo > 30)
         {
             lastRequestVideo = timeNow;
@@ -165,8 +165,9 @@ public class AdmobManager : MonoBehaviour
         {
             FillWater.instance.lastAction = ReasonQuit.AfterRewardAds;
             isFromVideoReward = true;
-            // A null callback is allowed; Update then never runs anything and the pending flag
-            // stays set.
+            // A null callback is allowed; Update then never runs anything. A reward pending from
+            // an earlier video is dropped so it can't reach this callback.
+            showRewardAdsResult = 0;
             rewardBasedVideoCallback = callback;
             rewardBasedVideo.Show();
         }

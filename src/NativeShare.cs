@@ -65,13 +65,15 @@
 		// set property
 		intentObject.Call<AndroidJavaObject>("setAction", intentClass.GetStatic<string>("ACTION_SEND"));
 	 
-		// set image
-		AndroidJavaClass uriClass = new AndroidJavaClass("android.net.Uri");
-		AndroidJavaObject uriObject = uriClass.CallStatic<AndroidJavaObject>("parse", "file://" + imagePath);
-		intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_STREAM"), uriObject);
+		// set image (a text-only share has none)
+		if (imagePath.Length > 0) {
+			AndroidJavaClass uriClass = new AndroidJavaClass("android.net.Uri");
+			AndroidJavaObject uriObject = uriClass.CallStatic<AndroidJavaObject>("parse", "file://" + imagePath);
+			intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_STREAM"), uriObject);
+		}
 	 
-		// set image share intent type
-		intentObject.Call<AndroidJavaObject>("setType", "image/png");
+		// set share intent type
+		intentObject.Call<AndroidJavaObject>("setType", imagePath.Length > 0 ? "image/png" : "text/plain");
 	 
 		// set text to share via intent (shareText)
 		intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_TEXT"), shareText);

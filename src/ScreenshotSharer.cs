@@ -59,8 +59,8 @@ public class ScreenshotSharer : MonoBehaviour {
         yield return true;
         main_cam.targetTexture = null;
 
-        // The previous banner texture is destroyed to avoid leaking a render texture on each
-        // share.
+        // A banner texture still set is destroyed to avoid leaking a render texture on each
+        // share; the end of each save destroys its own.
         if (target_raw_image.texture != null) {
             Destroy(target_raw_image.texture);
             target_raw_image.texture = null;
@@ -100,6 +100,7 @@ public class ScreenshotSharer : MonoBehaviour {
 
         yield return true;
 
+        Destroy(target_raw_image.texture);
         target_raw_image.texture = null;
         banner_camera.gameObject.SetActive(false);
         banner_canvas.gameObject.SetActive(false);

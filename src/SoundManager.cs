@@ -180,8 +180,8 @@ public class SoundManager : MonoBehaviour {
         source.loop = isLoop;
         source.pitch = pitch;
 
-        // Music start depends on soundOn here, while the in-game and menu switches check musicOn.
-        if (UserData.Instance.soundOn && !source.isPlaying) {
+        // Music start depends on musicOn, as the in-game and menu switches do.
+        if (UserData.Instance.musicOn && !source.isPlaying) {
             source.Play();
         }
 

@@ -18,8 +18,9 @@ public class MenuTests
         {
             var panel = game.Find<RectTransform>("Settings Panel");
             Assert.Equal(0f, panel.anchoredPosition.y);
-            game.Run("click Sound", "click Music");
+            game.Run("click Sound");
             Assert.Contains("Sound [sound_off]", game.Screen());
+            game.Run("click Music", "click Sound");
             Assert.False(FillWater.instance.soundManager.gameObject.GetComponents<AudioSource>()[0].isPlaying);
 
             // A tap to start while the panel is out only closes it.
@@ -30,8 +31,10 @@ public class MenuTests
         }
         using var restarted = new TestGame(data).Boot().Run("wait 6");
         var menu = restarted.Screen();
-        Assert.Contains("Sound [sound_off]", menu);
+        Assert.Contains("Sound [sound_on]", menu);
         Assert.Contains("Music [music_off]", menu);
+        // Music stays off with sound on.
+        Assert.False(FillWater.instance.soundManager.gameObject.GetComponents<AudioSource>()[0].isPlaying);
     }
 
     [Fact]

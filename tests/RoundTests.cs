@@ -122,7 +122,7 @@ public class RoundTests
     [Fact]
     public void TheHintPlaysTheRewardedVideoThenShowsThePerfectStackForAFrame()
     {
-        using var game = Hold(FirstLevel(), 1.8f).Run("wait 9", "click Next", "wait 31");
+        using var game = Hold(FirstLevel(), 1.8f).Run("wait 9", "click Next", "wait 1");
         Assert.Contains("Level Info \"Level 2\"", game.Screen());
         game.Run("click Hint", "wait 0.02");
         Assert.Contains("[ads] rewarded video shown", game.Output.ToString());

@@ -88,13 +88,17 @@ public class ServiceTests
     [Fact]
     public void SharingSavesTheBannerAsAPngAndPrintsTheShareSheet()
     {
-        using var game = new TestGame().Boot().Run("wait 6", "click Share", "wait 0.1");
+        using var game = new TestGame().Boot().Run("wait 6", "click Share", "wait 0.02");
+        var banner = UnityEngine.Object.FindObjectOfType<ScreenshotSharer>().target_raw_image.texture;
+        Assert.NotNull(banner);
+        game.Run("wait 0.1");
+        Assert.True(banner == null);
         var png = Path.Combine(game.Data, "screenshot.png");
         Assert.True(File.Exists(png));
         Assert.Contains("type: image/png | text: \\n#fillupwater#wellevex | stream: file://" + png, game.Output.ToString());
 
         UIScreenshot.TryShareTextOnly("Try this game");
-        Assert.Contains("text: Try this game\\nLink: http://play.google.com/store/apps/details?id=com.example.fillwater", game.Output.ToString());
+        Assert.Contains("type: text/plain | text: Try this game\\nLink: http://play.google.com/store/apps/details?id=com.example.fillwater\\n#fillupwater#wellevex | stream: " + Environment.NewLine, game.Output.ToString());
     }
 
     [Fact]
