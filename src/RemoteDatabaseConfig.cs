@@ -72,11 +72,11 @@ public class RemoteDatabaseConfig : MonoBehaviour
         // Get the root reference location of the database.
         FirebaseDatabase firebaseDatabase = FirebaseDatabase.DefaultInstance;
         var task = firebaseDatabase.GetReference("remote_config").GetValueAsync();
-        // This continuation may run off the main Unity thread. IsCompleted is also true for
-        // faulted or cancelled tasks, so Result may throw there.
+        // This continuation may run off the main Unity thread. A faulted or cancelled fetch
+        // keeps the config as it is.
         task.ContinueWith(result =>
         {
-            if (result.IsCompleted)
+            if (!result.IsFaulted && !result.IsCanceled)
             {
                 string content = result.Result.GetRawJsonValue();
                 // Keys missing from the JSON keep their field initializer defaults. The result is

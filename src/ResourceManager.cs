@@ -196,6 +196,9 @@ public class ResourceManager : MonoBehaviour {
         foreach (AssetBundle asset_bundle in loaded_asset_bundles) {
             asset_bundle.Unload(true);
         }
+        // Lookups go back to Resources until bundles are imported again.
+        loaded_asset_bundles = new List<AssetBundle>();
+        loaded = false;
     }
 
     T[] LoadAllResources<T>() where T : UnityEngine.Object {

@@ -96,10 +96,10 @@ public class UIIngameLoading : MonoBehaviour
         // The continuation may run off the main thread; it only sets flags, which the coroutine
         // polls each frame.
         auth.SignInAnonymouslyAsync().ContinueWith(task => {
+            // A faulted or cancelled sign-in is no success. Finished is set last, so the
+            // coroutine sees the outcome with it.
+            if (!task.IsFaulted && !task.IsCanceled) signin_success = true;
             signin_finished = true;
-            // IsCompleted is also true for faulted and cancelled tasks, so this marks success
-            // whenever the task has ended.
-            if (task.IsCompleted) signin_success = true;
         });
 
         while (!signin_finished) yield return true;
@@ -111,22 +111,25 @@ public class UIIngameLoading : MonoBehaviour
 
         var t = db.GetReference(firebase_dlc_path).GetValueAsync();
         // Runs off the main thread too; the result array is assigned here and read by the
-        // coroutine after the wait below.
+        // coroutine after the wait below. A failed read or an empty node leaves it null.
         t.ContinueWith(result =>
         {
-            get_settings_finished = true;
-
-            if (result.IsCompleted)
+            if (!result.IsFaulted && !result.IsCanceled)
             {
                 var json = result.Result.GetRawJsonValue();
-                var _dlc = JsonConvert.DeserializeObject<Dictionary<string, ResourceManager.AssetBundleSettings>>(json);
-                List<ResourceManager.AssetBundleSettings> dlcs =
-                    new List<ResourceManager.AssetBundleSettings>(_dlc.Values);
-                // Entries that deserialize to null are dropped so later code sees only real
-                // settings.
-                dlcs.RemoveAll(s => s == null);
-                new_asset_bundle_settings = dlcs.ToArray();
+                var _dlc = json == null ? null : JsonConvert.DeserializeObject<Dictionary<string, ResourceManager.AssetBundleSettings>>(json);
+                if (_dlc != null)
+                {
+                    List<ResourceManager.AssetBundleSettings> dlcs =
+                        new List<ResourceManager.AssetBundleSettings>(_dlc.Values);
+                    // Entries that deserialize to null are dropped so later code sees only real
+                    // settings.
+                    dlcs.RemoveAll(s => s == null);
+                    new_asset_bundle_settings = dlcs.ToArray();
+                }
             }
+
+            get_settings_finished = true;
         });
 
         // The fetch is given at most timeout_duration seconds of frame time (7 by default); after

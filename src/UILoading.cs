@@ -284,15 +284,15 @@ public class UILoading : MonoBehaviour
         var auth = FirebaseAuth.DefaultInstance;
         auth.SignInAnonymouslyAsync().ContinueWith(task => 
         {
-            signin_finished = true;
-            // IsCompleted is also true for faulted or cancelled tasks, so "Login success" is
-            // logged whenever sign-in ends.
-            if (task.IsCompleted)
+            // A faulted or cancelled sign-in is no success. Finished is set last, so the
+            // coroutine sees the outcome with it.
+            if (!task.IsFaulted && !task.IsCanceled)
             {
                 Log("Login success");
                 signin_success = true;
             }
             else Log("Login failed");
+            signin_finished = true;
         });
 
         while (!signin_finished)
@@ -306,23 +306,25 @@ public class UILoading : MonoBehaviour
         get_settings_success = false;
         Log("Fetching data from database");
         var db = FirebaseDatabase.DefaultInstance;
-        // Reads the "dlc" path directly.
-        var t = db.GetReference("dlc").GetValueAsync();
+        var t = db.GetReference(firebase_dlc_path).GetValueAsync();
+        // An empty node leaves the settings null.
         t.ContinueWith(result => 
         {
-            get_settings_finished = true;
-
-            if (result.IsCompleted)
+            if (!result.IsFaulted && !result.IsCanceled)
             {
                 Log("Time since level load: " + Time.timeSinceLevelLoad);
                 var json = result.Result.GetRawJsonValue();
-                var _dlc = JsonConvert.DeserializeObject<Dictionary<string, ResourceManager.AssetBundleSettings>>(json);
-                List<ResourceManager.AssetBundleSettings> dlcs = 
-                    new List<ResourceManager.AssetBundleSettings>(_dlc.Values);
-                dlcs.RemoveAll(s => s == null);
-                new_asset_bundle_settings = dlcs.ToArray();
+                var _dlc = json == null ? null : JsonConvert.DeserializeObject<Dictionary<string, ResourceManager.AssetBundleSettings>>(json);
+                if (_dlc != null)
+                {
+                    List<ResourceManager.AssetBundleSettings> dlcs = 
+                        new List<ResourceManager.AssetBundleSettings>(_dlc.Values);
+                    dlcs.RemoveAll(s => s == null);
+                    new_asset_bundle_settings = dlcs.ToArray();
+                }
             }
             else Log("Fetching settings failed");
+            get_settings_finished = true;
         });
 
         // The fetch gets at most timeout_duration seconds (7 by default), after which the settings

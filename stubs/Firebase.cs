@@ -13,7 +13,10 @@ namespace Firebase.Auth
     public class FirebaseAuth
     {
         public static FirebaseAuth DefaultInstance { get; } = new FirebaseAuth();
-        public Task<FirebaseUser> SignInAnonymouslyAsync() => Task.FromResult(new FirebaseUser());
+        /// <summary>For tests only: sign-in is refused, as when the service can't be reached.</summary>
+        public static bool RefusedForTest;
+        public Task<FirebaseUser> SignInAnonymouslyAsync() =>
+            RefusedForTest ? Task.FromException<FirebaseUser>(new Exception("sign-in refused")) : Task.FromResult(new FirebaseUser());
     }
 }
 

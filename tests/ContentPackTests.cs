@@ -116,6 +116,18 @@ public class ContentPackTests
     }
 
     [Fact]
+    public void ARefusedSignInFetchesNoSettingsAndOffersNothing()
+    {
+        using var game = new TestGame();
+        Database(game, MakePack(Directory.CreateDirectory(game.Data).FullName), false);
+        Firebase.Auth.FirebaseAuth.RefusedForTest = true;
+        var screen = game.Boot().Run("wait 6").Screen();
+        Assert.Contains("Login failed", screen);
+        Assert.DoesNotContain("Fetching data from database", screen);
+        Assert.DoesNotContain("Update Prompt <Show>", screen);
+    }
+
+    [Fact]
     public void TheInGameLoaderDownloadsAPackAndReloadsTheCategories()
     {
         using var game = new TestGame();
@@ -155,5 +167,10 @@ public class ContentPackTests
         Assert.Equal("Cat0002.lv_0001.lv_0001_shape", ResourceManager.Load<Sprite>("Cat0002/lv_0001/lv_0001_shape").name);
         Assert.Equal("lv_0001_shape", ResourceManager.Load<Sprite>("Cat0000/lv_0001/lv_0001_shape").name);
         Assert.Equal(3, ResourceManager.LoadAllConfigTexts().Length);
+
+        // Once unloaded, lookups fall back to Resources, which has no such sprite.
+        ResourceManager.UnloadAll();
+        Assert.False(rm.asset_bundles_loaded);
+        Assert.Null(ResourceManager.Load<Sprite>("Cat0002/lv_0001/lv_0001_shape"));
     }
 }

@@ -65,6 +65,7 @@ public class TestGame : IDisposable
         Console.SetError(oldErr);
         UnityPurchasing.ClearReceiptsForTest();
         Firebase.Database.FirebaseDatabase.HeldForTest = null;
+        Firebase.Auth.FirebaseAuth.RefusedForTest = false;
         Environment.SetEnvironmentVariable("FIREBASE_DATABASE", null);
         Environment.SetEnvironmentVariable("ONLINE_URL", null);
     }
