@@ -5,8 +5,8 @@ using UnityEngine;
 public static class AnimatorExtensions
 {
     /// <summary>
-    /// Waits until the played state reaches normalizedTime 1; it always reads layer 0 whatever
-    /// layer was passed, and a looping state ends after its first pass.
+    /// Waits until the played state reaches normalizedTime 1 on the layer it was played on; a
+    /// looping state ends after its first pass.
     /// </summary>
     public static IEnumerator PlayAndWait(this Animator a, string anim, int layer = 0, float normalized_time = 0.0f)
     {
@@ -15,7 +15,7 @@ public static class AnimatorExtensions
         {
             yield return new WaitForEndOfFrame();
 
-            if (a.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1)
+            if (a.GetCurrentAnimatorStateInfo(layer).normalizedTime >= 1)
                 break;
         }
     }

@@ -16,10 +16,10 @@ public class BGCaroLoop : MonoBehaviour
         {
             var go = caroBG[i];
             // Moves at 74 units per second; a tile past one width left jumps to one width right,
-            // so this suits two tiles.
+            // keeping its overshoot, so this suits two tiles.
             go.anchoredPosition += Vector2.left * Time.deltaTime * 74;
             if (go.anchoredPosition.x <= minX)
-                go.anchoredPosition = Vector2.right * go.sizeDelta.x;
+                go.anchoredPosition = Vector2.right * (go.sizeDelta.x + go.anchoredPosition.x - minX);
         }
     }
 }

@@ -113,9 +113,9 @@ public class CategoryItem : MonoBehaviour
         catInfo.text = info.GetTotalPassedLevel() + "/" + data.GetTotalLevels();
         int numCrowns = info.GetTotalCrowns();
         crown.SetActive(numCrowns > 0);
-        // Checked after SetActive so the count is written only when the crown badge is actually
-        // showing.
-        if (crown.activeInHierarchy)
+        // Checked after SetActive so the count is written whenever the crown badge is on, even
+        // while the tile itself is hidden.
+        if (crown.activeSelf)
         {
             crownNum.text = numCrowns.ToString();
         }

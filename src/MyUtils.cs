@@ -48,7 +48,7 @@ public class MyUtils {
 		if (File.Exists (url)) {
 			Debug.Log ("LoadFromFile => url : "+url);
 			BinaryFormatter binaryFormatter = new BinaryFormatter();
-			FileStream file = File.Open(url, FileMode.Open);
+			using FileStream file = File.Open(url, FileMode.Open);
 			obj = (T)binaryFormatter.Deserialize(file);
 			file.Close();
 			res = true;
@@ -63,7 +63,7 @@ public class MyUtils {
 		string url = Application.persistentDataPath + "/" + filePath;
 		if (obj.GetType ().IsSerializable) {
 			BinaryFormatter binaryFormatter = new BinaryFormatter();
-			FileStream file = File.Open(url, FileMode.Create);
+			using FileStream file = File.Open(url, FileMode.Create);
 			binaryFormatter.Serialize(file, obj);
 			file.Flush();
 			file.Close();
@@ -127,8 +127,9 @@ public class MyUtils {
 	{
 		float currentTime = 0f;
 		Color oldColor = image.color;
+		float oldAlpha = oldColor.a;
 		while (currentTime < duration) {
-			oldColor.a = Mathf.Lerp (oldColor.a, target, currentTime / duration);
+			oldColor.a = Mathf.Lerp (oldAlpha, target, currentTime / duration);
 			image.color = oldColor;
 			yield return new WaitForFixedUpdate ();
 			currentTime += Time.fixedDeltaTime;

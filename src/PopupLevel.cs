@@ -51,11 +51,11 @@ public class PopupLevel : PopupBase {
 		LevelInfo levelInfo;
 		int state;
 		int unlockLevel = -1;
-		// Levels count from 1 and child i is reused for level i, so child 0 is never reused here
-		// and a new item is made once i reaches childCount.
+		// Levels count from 1 and child i - 1 is reused for level i; a new item is made once
+		// i - 1 reaches childCount.
 		for (int i = 1, i_max = catData.GetTotalLevels(); i <= i_max; i++) {
-			if (i < content.childCount) {
-				levelItem = content.GetChild (i).GetComponent<LevelItem> ();
+			if (i - 1 < content.childCount) {
+				levelItem = content.GetChild (i - 1).GetComponent<LevelItem> ();
 			} else {
 				levelItem = Instantiate (prefabLevelItem, content);
 			}

@@ -129,7 +129,10 @@ public class VerticalScrollSoftMask : MonoBehaviour {
 
     private void init( RectTransform clipRT, float edgeSize ) {
         ClipRT = clipRT;
-        mat = new Material( GetShader() );
+        // One material per mask, reused when the mask is applied again.
+        if ( mat == null ) {
+            mat = new Material( GetShader() );
+        }
 
         _topPixels = _bottomPixels = defaultTopEdgeSize = edgeSize;
 
