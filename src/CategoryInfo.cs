@@ -19,7 +19,7 @@ public class CategoryInfo
     public CategoryInfo(int id)
     {
         this.catId = id;
-        this.listLevelResult = new LevelInfo[10000];
+        this.listLevelResult = new LevelInfo[FillWater.MAX_LEVELS];
         this.unlocked = false;
         this.isComplete = false;
     }

@@ -54,7 +54,7 @@ public class CategoryItem : MonoBehaviour
         this.comingSoon.SetActive(false);
         // Asset folder and file prefix, e.g. catId 7 gives "Cat0007", so the icon path is
         // "Cat0007/Cat0007_icon".
-        string catName = "Cat" + info.catId.ToString("0000");
+        string catName = "Cat" + info.catId.ToString(FillWater.DIGI_NUMBER);
         if (data.isComingsoon)
         {
             comingSoon.SetActive(true);

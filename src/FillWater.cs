@@ -184,7 +184,7 @@ public class FillWater : MonoBehaviour
         levelOutline.SetAsset(levelAsset);
         liquidSource.startLifetime = 3;
         liquidSource.emissionRate = 0;
-        isDown = 0;
+        isDown = POINTER_WAIT;
         ShowLiquidExplode(false);
         levelFullImage.transform.localPosition = levelOutline.transform.localPosition;
         liquidSolid.transform.localPosition = Vector3.up * liquidStartY;
@@ -427,8 +427,8 @@ public class FillWater : MonoBehaviour
 	private void EndGame(int star, bool crown) {
 
         soundManager.StopWaterDrop();
-        // This is POINTER_END, which stops Update from scoring the round again.
-        isDown = 3;
+        // POINTER_END stops Update from scoring the round again.
+        isDown = POINTER_END;
         switch(star) {
             case -1:
             case 0:

@@ -59,7 +59,7 @@ public class GameCenter : MonoBehaviour {
         }
 
         string leaderboardId = "stars_leaderboard";
-        leaderboardId = "YOUR_LEADERBOARD_ID";
+        leaderboardId = GPGSIds.leaderboard_highscore;
         Social.ReportScore(myScore, leaderboardId, (bool success) =>
         {
             if(success && needShowLeaderBoard)

@@ -53,7 +53,7 @@ public class LevelAsset {
         this.category = category;
         this.level = level;
 
-        uid = category * 100 + level;
+        uid = category * FillWater.MAX_LEVELS_PER_CATEGORY + level;
 
 
         _data = DataManager.Instance.GetDataLevel(category, level);
@@ -85,27 +85,27 @@ public class LevelAsset {
 
     public Sprite LoadShape()
     {
-        string c = "Cat" + category.ToString("0000") + "/";
-        string l = "lv_" + Data.id.ToString("0000");
+        string c = "Cat" + category.ToString(FillWater.DIGI_NUMBER) + "/";
+        string l = "lv_" + Data.id.ToString(FillWater.DIGI_NUMBER);
         return ResourceManager.Load<Sprite>(c + l + "/" + l + "_shape");
     }
     public Sprite LoadOutline()
     {
-        string c = "Cat" + category.ToString("0000") + "/";
-        string l = "lv_" + Data.id.ToString("0000");
+        string c = "Cat" + category.ToString(FillWater.DIGI_NUMBER) + "/";
+        string l = "lv_" + Data.id.ToString(FillWater.DIGI_NUMBER);
         return ResourceManager.Load<Sprite>(c + l + "/" + l + "_outline");
     }
     public Sprite LoadFull(int star)
     {
-        string c = "Cat" + category.ToString("0000") + "/";
-        string l = "lv_" + Data.id.ToString("0000");
+        string c = "Cat" + category.ToString(FillWater.DIGI_NUMBER) + "/";
+        string l = "lv_" + Data.id.ToString(FillWater.DIGI_NUMBER);
         return ResourceManager.Load<Sprite>(c + l + "/" + l + "_full" + star);
     }
 
     public Sprite LoadShadow()
     {
-        string c = "Cat" + category.ToString("0000") + "/";
-        string l = "lv_" + Data.id.ToString("0000");
+        string c = "Cat" + category.ToString(FillWater.DIGI_NUMBER) + "/";
+        string l = "lv_" + Data.id.ToString(FillWater.DIGI_NUMBER);
         return ResourceManager.Load<Sprite>(c + l + "/" + l + "_shadow");
     }
 

@@ -17,7 +17,7 @@ public class LevelItem : MonoBehaviour
     private LevelInfo info;
     private LevelAsset asset;
     private Sprite lockIcon;
-    private int type = 2;
+    private int type = BG_NEXT;
 
     private Animator animator;
     private bool isTouchDown = false;
@@ -45,7 +45,7 @@ public class LevelItem : MonoBehaviour
         }
         else
         {
-            if (type == 1) // Highlight
+            if (type == BG_HIGHLIGHT)
             {
                 fullItem.sprite = asset.LoadOutline();                
 
@@ -67,8 +67,8 @@ public class LevelItem : MonoBehaviour
 
         Outline outline = fullItem.GetComponent<Outline>();
         Shadow shadownomal = fullItem.GetComponent<Shadow>();
-        if (outline != null) outline.enabled = type == 1;
-        if (shadownomal != null) shadownomal.enabled = type == 1;
+        if (outline != null) outline.enabled = type == BG_HIGHLIGHT;
+        if (shadownomal != null) shadownomal.enabled = type == BG_HIGHLIGHT;
 
         for (int i = listStar.Length - 1; i >= 0; i--)
         {
@@ -82,7 +82,7 @@ public class LevelItem : MonoBehaviour
 
     public void LevelClickedHandler()
     {
-        if (type != 2)
+        if (type != BG_NEXT)
         {
             UserData.Instance.currentLevel = info.levelId;
             FillWater.instance.Init();            
@@ -99,7 +99,7 @@ public class LevelItem : MonoBehaviour
         else if (isTouchDown)
         {
             isTouchDown = false;
-            if (type == 1)
+            if (type == BG_HIGHLIGHT)
             {
                 animator.Play("Item Highlight Loop");
             }

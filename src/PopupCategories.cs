@@ -68,6 +68,6 @@ public class PopupCategories : PopupBase {
 	}
 	public void HomeClickedHandler()
 	{
-		FillWater.instance.ShowPopup (0);
+		FillWater.instance.ShowPopup (FillWater.POPUP_MAIN_MENU);
 	}
 }

@@ -88,7 +88,7 @@ public class PopupIngame : PopupBase {
 	public void BackClickedHandler()
 	{
 		FillWater.instance.soundManager.PlaySoundFX (FillWater.instance.soundManager.soundBack);
-		FillWater.instance.ShowPopup (2);
+		FillWater.instance.ShowPopup (FillWater.POPUP_LEVEL);
 	}
 
 	void HandleRewardBasedVideoRewarded(object sender, Reward args)

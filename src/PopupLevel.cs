@@ -61,19 +61,19 @@ public class PopupLevel : PopupBase {
 			}
 			levelItem.gameObject.SetActive (true);
 			levelInfo = catInfo.GetLevelInfo (i);
-			// Starred levels get state 0, the first unstarred level gets 1, and every later
-			// unstarred level gets 2.
+			// Starred levels get state BG_PASSED, the first unstarred level gets BG_HIGHLIGHT, and
+			// every later unstarred level gets BG_NEXT.
 			if (levelInfo.star <= 0) {
-				state = 2;
+				state = LevelItem.BG_NEXT;
 				if (!isFirstUnlocked) {
 					isFirstUnlocked = true;
-					state = 1;
+					state = LevelItem.BG_HIGHLIGHT;
 					// Zero-based index of the first unstarred level, used as the scroll fraction.
 					// For example, level 5 of 20 gives 4 / 20 = 0.2.
 					unlockLevel = i - 1;
 				}
 			} else {
-				state = 0;
+				state = LevelItem.BG_PASSED;
 			}
 			levelItem.SetData (levelInfo, state);
 		}
@@ -102,7 +102,7 @@ public class PopupLevel : PopupBase {
 	}
 
 	public void BackHandler () {
-		FillWater.instance.ShowPopup (1);
+		FillWater.instance.ShowPopup (FillWater.POPUP_CATEGORIES);
 	}
 
 	public void ClickHandler (UnityEngine.EventSystems.BaseEventData e) {

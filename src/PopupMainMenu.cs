@@ -138,7 +138,7 @@ public class PopupMainMenu : PopupBase {
             }
             else
             {
-                FillWater.instance.ShowPopup(1);
+                FillWater.instance.ShowPopup(FillWater.POPUP_CATEGORIES);
             }
 		}
 	}

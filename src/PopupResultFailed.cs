@@ -34,7 +34,7 @@ public class PopupResultFailed : PopupBase {
 	}
 
 	public void BackHandler () {
-		FillWater.instance.ShowPopup(2);
+		FillWater.instance.ShowPopup(FillWater.POPUP_LEVEL);
 	}
 
 	public void ShareHandler () {

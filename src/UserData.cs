@@ -86,7 +86,7 @@ public class UserData
     {
         // Fixed capacity: category ids are limited to 0..99 and level ids to 0..9999; larger ids
         // throw.
-        listCatInfo = new CategoryInfo[100];
+        listCatInfo = new CategoryInfo[FillWater.MAX_CATEGORIES];
         var cat = GetCategoryInfo(0); cat.unlocked = true;
 
         currentLevel = 1;
@@ -98,7 +98,7 @@ public class UserData
         startDate = DateTime.UtcNow;
         lastDate = DateTime.UtcNow;
         numSessionInDay = 0;
-        listRetryByLevel = new int[10000];
+        listRetryByLevel = new int[FillWater.MAX_LEVELS];
     }
 
     void InitAfterLoaded()
