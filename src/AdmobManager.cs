@@ -254,8 +254,6 @@ public class AdmobManager : MonoBehaviour
     }
     public void HandleRewardBasedVideoRewarded(object sender, Reward args)
     {
-        string type = args.Type;
-        double amount = args.Amount;
         RequestRewardBasedVideo();// reload
         // Reward is delivered later by Update, not here.
         showRewardAdsResult = 1;

@@ -503,8 +503,6 @@ public class FillWater : MonoBehaviour
         highlight.gameObject.SetActive(true);
         Color color = highlight.color;
         float restTime = 0;
-        Vector3 targetScale = Vector3.one * 1f;
-        Vector2 targetPos = liquidImage.rectTransform.anchoredPosition;
         while(restTime < duration) {
             float p = restTime / duration;
             color.a = Mathf.Lerp(1, 0, p);
@@ -595,7 +593,6 @@ public class FillWater : MonoBehaviour
         float time = Time.realtimeSinceStartup - startTimeBall;
 
         float percent = levelAsset.Data.GetPercentByTime(time);
-        float[] starPercents = levelAsset.Data.starPercent;
         if(levelAsset.Data.starPercent[3] <= percent && percent <= levelAsset.Data.starPercent[3] + levelAsset.Data.threshold) {
             percent = 1;
         }

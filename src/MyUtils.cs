@@ -17,7 +17,7 @@ public class MyUtils {
 	}
 	public static float Round(float x, int n)
 	{
-		float pow = Mathf.Pow(10.0f, (float)n);
+		float pow = Mathf.Pow(10.0f, n);
 		return Mathf.Round(x * pow) / pow;
 	}
 	public static List<string[]> ReadFile(string fileName, int startLine = 1)

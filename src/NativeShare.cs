@@ -50,7 +50,6 @@
 	public void ShareTextOnly(string text)
 	{
 		string url = PLAYSTORE_URL;
-		url = PLAYSTORE_URL;
 		Share(text+"\nLink: "+url+"\n"+HASH_TAGS,string.Empty,url,Application.productName);
 	}
  

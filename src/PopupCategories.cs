@@ -28,7 +28,6 @@ public class PopupCategories : PopupBase {
 				obj = catContainer .GetChild(i).GetComponent<CategoryItem>();
 			else
 				obj = Instantiate (prefabCategoryItem, catContainer);
-			CategoryData categoryData = DataManager.Instance.GetCategoryData (i);
 			obj.SetData (UserData.Instance.GetCategoryInfo(i));
 			obj.gameObject.SetActive(true);
 		}

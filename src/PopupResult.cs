@@ -98,7 +98,7 @@ public class PopupResult : PopupBase {
         // On the last level of a category, go back to the level picker instead of advancing past
         // the end.
         if(currentLevel >= DataManager.Instance.GetTotalLevel(currentCategory)){
-            PopupBase popupBase = FillWater.instance.ShowPopup(FillWater.POPUP_CATEGORIES);
+            FillWater.instance.ShowPopup(FillWater.POPUP_CATEGORIES);
         }else{
             UserData.Instance.NextLevel();
             FillWater.instance.Init();

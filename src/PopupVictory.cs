@@ -55,7 +55,6 @@ public class PopupVictory : PopupBase {
 		// The clicked guard stops a tap and the timed Invoke from both running the handover.
 		if (clicked) return;
 		clicked = true;
-		RectTransform descRect = FillWater.instance.levelFullImage.rectTransform;
 		// Cancel the pending auto-continue so it cannot fire after a manual tap.
 		this.CancelInvoke ();
 		this.StopAllCoroutines ();

@@ -70,7 +70,7 @@ public class ScreenshotSharer : MonoBehaviour {
         Vector2 raw_image_size = target_raw_image.rectTransform.sizeDelta;
         // Width is scaled to keep the screen aspect at the fixed height, e.g. height 400 with a
         // 1080x1920 capture gives width 225.
-        raw_image_size.x = ((float)raw_image_size.y / tmp_texture.height) * tmp_texture.width;
+        raw_image_size.x = (raw_image_size.y / tmp_texture.height) * tmp_texture.width;
         target_raw_image.rectTransform.sizeDelta = raw_image_size;
 
         // A frame is waited so the banner camera renders the updated canvas before reading it

@@ -16,8 +16,7 @@ public class SwingObject : MonoBehaviour {
     }
 
     void Update() {
-        Vector3 pos = transform.localPosition;
-        pos = oldPos;
+        Vector3 pos = oldPos;
         if (speed > 0) {
             // Uses unscaled real time, so swinging continues while timeScale is 0; applyPercent
             // slows the frequency, not the amplitude.

@@ -213,7 +213,7 @@ public class UILoading : MonoBehaviour
             total_download_size = rm.GetDownloadSize(new_asset_bundle_settings);
             // Shows the size to one decimal, e.g. 12.345 becomes "12.3", inserted into
             // string_format_download_size.
-            text_download_size.text = string.Format(string_format_download_size, total_download_size.ToString("##0.0")); ;
+            text_download_size.text = string.Format(string_format_download_size, total_download_size.ToString("##0.0"));
             yield return PromptUserForUpdate(res => user_choose_to_update = res);
         }
         else yield break;
