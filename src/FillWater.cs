@@ -6,7 +6,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Drives one round: the hold time sets how much liquid is poured, then the fill percentage is
-/// scored into stars. The pointer state isDown only moves forward from POINTER_WAIT to
+/// scored into stars. pointerState only moves forward from POINTER_WAIT to
 /// POINTER_DOWN, POINTER_UP and POINTER_END, and Init puts it back to POINTER_WAIT.
 /// </summary>
 public class FillWater : MonoBehaviour
@@ -80,7 +80,7 @@ public class FillWater : MonoBehaviour
     private float                   lastScaleYBall;
     private float                   restTimeLiquid;
     private float                   posY;
-    private int                     isDown;
+    private int                     pointerState;
     private LiquidFlow              liquidFlow;
     private float                   liquidStartTime;
     private float                   sourceStartTime;
@@ -184,7 +184,7 @@ public class FillWater : MonoBehaviour
         levelOutline.SetAsset(levelAsset);
         liquidSource.startLifetime = 3;
         liquidSource.emissionRate = 0;
-        isDown = POINTER_WAIT;
+        pointerState = POINTER_WAIT;
         ShowLiquidExplode(false);
         levelFullImage.transform.localPosition = levelOutline.transform.localPosition;
         liquidSolid.transform.localPosition = Vector3.up * liquidStartY;
@@ -329,7 +329,7 @@ public class FillWater : MonoBehaviour
 
         // While held, no particles are emitted. The ball container only shows the elapsed hold
         // time.
-        if(isDown == POINTER_DOWN) {
+        if(pointerState == POINTER_DOWN) {
             lastTimeBall = Time.realtimeSinceStartup;
             ballContainer.SetEnlapseTime(lastTimeBall - startTimeBall);
             liquidSource.emissionRate = 0;
@@ -345,7 +345,7 @@ public class FillWater : MonoBehaviour
             if(lastTimeBall - startTimeBall > BALL_MAX_TIME) {
                 edge.enabled = true;
                 restTimeLiquid = 0;
-                isDown = POINTER_UP;
+                pointerState = POINTER_UP;
                 ShowLiquidExplode(true);
                 liquidExplode.Play();
                 ForceClearPumpFoams();
@@ -358,7 +358,7 @@ public class FillWater : MonoBehaviour
             }
 
         }
-        else if(isDown == POINTER_UP && !highlight.gameObject.activeInHierarchy && !liquidExplode.isPlaying) {
+        else if(pointerState == POINTER_UP && !highlight.gameObject.activeInHierarchy && !liquidExplode.isPlaying) {
             if(pump_started)
             {
                 waiting_for_round_end = true;
@@ -428,7 +428,7 @@ public class FillWater : MonoBehaviour
 
         soundManager.StopWaterDrop();
         // POINTER_END stops Update from scoring the round again.
-        isDown = POINTER_END;
+        pointerState = POINTER_END;
         switch(star) {
             case -1:
             case 0:
@@ -472,8 +472,8 @@ public class FillWater : MonoBehaviour
 
 	public void OnPointerDown() {
         // Only a fresh round accepts a press, so repeated presses are ignored.
-        if(isDown == POINTER_WAIT) {
-            isDown = POINTER_DOWN;
+        if(pointerState == POINTER_WAIT) {
+            pointerState = POINTER_DOWN;
             startTimeBall = Time.realtimeSinceStartup;
             popupIngame.PlayFaucetTouchDown();
             popupIngame.InputStartedHandler();
@@ -483,8 +483,8 @@ public class FillWater : MonoBehaviour
 	}
 
 	public void OnPointerUp() {
-        if(isDown == POINTER_DOWN) {
-            isDown = POINTER_UP;
+        if(pointerState == POINTER_DOWN) {
+            pointerState = POINTER_UP;
             // The hold duration is stored as restTimeLiquid and replayed later as the pour length.
             restTimeLiquid = Time.realtimeSinceStartup - startTimeBall;
             Debug.Log("Time holding ball: " + restTimeLiquid + " s");

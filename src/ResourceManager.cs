@@ -315,9 +315,9 @@ public class ResourceManager : MonoBehaviour {
         new_asset_bundles_available = false;
 
         foreach (AssetBundleSettings new_setting in new_asset_bundles) {
-            // Despite its name this is true when a match exists, and matched packs are skipped.
-            var not_exists = current_asset_bundles.Exists(s => s.Matches(new_setting));
-            if (not_exists) {
+            // A pack that matches a stored one is skipped.
+            var exists = current_asset_bundles.Exists(s => s.Matches(new_setting));
+            if (exists) {
                 continue;
             }
             new_asset_bundles_available = true;
