@@ -1,6 +1,6 @@
 using Xunit;
 
-/// <summary>The rules the jobs rest on, each with the cases that take different paths.</summary>
+/// <summary>The rules the game rests on, each with the cases that take different paths.</summary>
 public class RuleTests
 {
     [Fact]
